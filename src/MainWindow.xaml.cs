@@ -56,6 +56,8 @@ namespace Waifu_Downloader
         {
             InitializeComponent();
 
+            checkActivation();
+
             start_process();
 
             // Cleared only after start-up, so Checked events raised while loading the config are
@@ -200,6 +202,8 @@ namespace Waifu_Downloader
                         break;
                 }
             }
+
+            waifuConfigStream.Close();
         }
 
         /// <summary>

@@ -1,0 +1,2 @@
+@echo off
+yt-dlp -U
