@@ -7,7 +7,10 @@ set "key=%~2"
 set "value=%~3"
 set lineNumber=0
 if exist "%conf%.new" del "%conf%.new"
-for /f "usebackq delims=" %%l in ("%conf%") do set "line=%%l" & call :copyLine
+for /f "usebackq delims=" %%l in ("%conf%") do (
+    set "line=%%l"
+    call :copyLine
+)
 move /y "%conf%.new" "%conf%" >nul
 exit /b
 

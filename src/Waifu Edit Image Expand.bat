@@ -4,13 +4,16 @@ for /f "usebackq tokens=1,* delims==" %%a in ("%APPDATA%\Waifu Downloader\Waifu_
 if /i "%image-x2-replace%"=="true" goto replace
 if not exist "%images-x2-folder%" md "%images-x2-folder%"
 for %%d in ("%images-x2-folder%") do set "output=%%~fd"
-pushd "%images-x2-input-folder%" || exit /b 1
+pushd "%images-x2-input-folder%"
 for /f "delims=" %%f in ('dir /b /a-d *.png *.jpg *.jpeg *.bmp *.gif *.webp 2^>nul') do ffmpeg -y -loglevel error -i "%%~ff" -vf scale=iw*2:ih*2 "%output%\%%f"
 popd
 exit /b
 
 :replace
 rem The original is moved aside into the temp folder, which cleaner.bat empties at the next start.
-pushd "%images-x2-input-folder%" || exit /b 1
-for /f "delims=" %%f in ('dir /b /a-d *.png *.jpg *.jpeg *.bmp *.gif *.webp 2^>nul') do move /y "%%f" "%TEMP%\Waifu_Downloader\%%f" >nul & ffmpeg -y -loglevel error -i "%TEMP%\Waifu_Downloader\%%f" -vf scale=iw*2:ih*2 "%%~ff"
+pushd "%images-x2-input-folder%"
+for /f "delims=" %%f in ('dir /b /a-d *.png *.jpg *.jpeg *.bmp *.gif *.webp 2^>nul') do (
+    move /y "%%f" "%TEMP%\Waifu_Downloader\%%f" >nul
+    ffmpeg -y -loglevel error -i "%TEMP%\Waifu_Downloader\%%f" -vf scale=iw*2:ih*2 "%%~ff"
+)
 popd

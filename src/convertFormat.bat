@@ -4,6 +4,6 @@ for /f "usebackq tokens=1,* delims==" %%a in ("%APPDATA%\Waifu Downloader\Waifu_
 set /p format=<"%TEMP%\Waifu_Downloader\WaifuURL"
 if not exist "%images-x2-folder%" md "%images-x2-folder%"
 for %%d in ("%images-x2-folder%") do set "output=%%~fd"
-pushd "%images-x2-input-folder%" || exit /b 1
+pushd "%images-x2-input-folder%"
 for /f "delims=" %%f in ('dir /b /a-d 2^>nul') do ffmpeg -y -loglevel error -i "%%~ff" "%output%\%%~nf.%format%"
 popd
