@@ -272,11 +272,11 @@ namespace Waifu_Downloader
             timer.Start();
 
             // The script runs on a worker thread because runBatch blocks until cmd exits. The UI
-            // changes at the end go through Dispatcher.Invoke. inProcess is cleared only after the
-            // script has exited.
-            Task t = new Task(() => { runBatch(batch); inProcess = false; firstRun = true;
+            // changes at the end go through Dispatcher.Invoke. inProcess is cleared there, after the
+            // script has exited and together with that update, so no new action starts before it.
+            Task t = new Task(() => { runBatch(batch); firstRun = true;
                 inTimeProcess = true;timer.Stop();
-                Dispatcher.Invoke(new Action(() => { processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
+                Dispatcher.Invoke(new Action(() => { inProcess = false; processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
                     // Any failure to play the sound is swallowed, so no exception leaves
                     // Dispatcher.Invoke into the task after the text and bar are already set.
                     if (muteMusic.IsChecked == false) try { successPlayer.Play(); } catch { }; }));
@@ -316,9 +316,9 @@ namespace Waifu_Downloader
             timer.Tick += new EventHandler(timer_Tick); 
             timer.Start();
 
-            Task t = new Task(() => { runBatch(batch); inProcess = false; firstRun = true;
+            Task t = new Task(() => { runBatch(batch); firstRun = true;
                 inTimeProcess = true; timer.Stop();
-                Dispatcher.Invoke(new Action(() => { processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
+                Dispatcher.Invoke(new Action(() => { inProcess = false; processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
                     if (muteMusic.IsChecked == false) try { successPlayer.Play(); } catch { }; }));
             });
             t.Start();
@@ -359,9 +359,9 @@ namespace Waifu_Downloader
             timer.Tick += new EventHandler(timer_Tick);
             timer.Start();
 
-            Task t = new Task(() => { runBatch(batch); inProcess = false; firstRun = true;
+            Task t = new Task(() => { runBatch(batch); firstRun = true;
                 inTimeProcess = true; timer.Stop();
-                Dispatcher.Invoke(new Action(() => { processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
+                Dispatcher.Invoke(new Action(() => { inProcess = false; processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
                     if (muteMusic.IsChecked == false) try { successPlayer.Play(); } catch { }; }));
             });
             t.Start();
@@ -399,9 +399,9 @@ namespace Waifu_Downloader
             timer.Tick += new EventHandler(timer_Tick);
             timer.Start();
 
-            Task t = new Task(() => { runBatch(batch); inProcess = false; firstRun = true;
+            Task t = new Task(() => { runBatch(batch); firstRun = true;
                 inTimeProcess = true; timer.Stop();
-                Dispatcher.Invoke(new Action(() => { processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
+                Dispatcher.Invoke(new Action(() => { inProcess = false; processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
                     if (muteMusic.IsChecked == false) try { successPlayer.Play(); } catch { }; })); });
             t.Start();
         }
@@ -433,9 +433,9 @@ namespace Waifu_Downloader
             timer.Tick += new EventHandler(timer_Tick);
             timer.Start();
 
-            Task t = new Task(() => { runBatch(batch); inProcess = false; firstRun = true;
+            Task t = new Task(() => { runBatch(batch); firstRun = true;
                 inTimeProcess = true;timer.Stop();
-                Dispatcher.Invoke(new Action(() => { processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
+                Dispatcher.Invoke(new Action(() => { inProcess = false; processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
                     if (muteMusic.IsChecked == false) try { successPlayer.Play(); } catch { };
                 })); });
             t.Start();
@@ -474,9 +474,9 @@ namespace Waifu_Downloader
             timer.Tick += new EventHandler(timer_Tick);
             timer.Start();
 
-            Task t = new Task(() => { runBatch(batch); inProcess = false; firstRun = true;
+            Task t = new Task(() => { runBatch(batch); firstRun = true;
                 inTimeProcess = true; timer.Stop();
-                Dispatcher.Invoke(new Action(() => { processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
+                Dispatcher.Invoke(new Action(() => { inProcess = false; processText.Text = "Complete!"; progressbar.Value = progressbar.Maximum;
                     if (muteMusic.IsChecked == false) try { successPlayer.Play(); } catch { }; }));
             });
             t.Start();
