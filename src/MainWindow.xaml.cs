@@ -175,10 +175,10 @@ namespace Waifu_Downloader
         private void setToggle()
         {
             StreamReader waifuConfigStream = new StreamReader(waifuConfig);
-            int i = 9;
+            int lines = 9;
             string buffer = "";
 
-            for (int j = 1; j <= i; j++)
+            for (int j = 1; j <= lines; j++)
             {
                 buffer = waifuConfigStream.ReadLine();
 
