@@ -424,7 +424,6 @@ namespace Waifu_Downloader
             inProcess = true;
             processText.Text = "Processing...";
 
-            string URL = WaifuURL.Text;
             string batch = "Waifu Edit Image Expand.bat";
 
             Timer timer = new Timer();
@@ -711,7 +710,7 @@ namespace Waifu_Downloader
         {
             // The slider's 0-100 range matches the player's volume range. The cast truncates, so
             // 33.7 becomes 33.
-            WMPmusic.settings.volume = (int)double.Parse(volumeSlider.Value.ToString());
+            WMPmusic.settings.volume = (int)volumeSlider.Value;
         }
     }
 }
